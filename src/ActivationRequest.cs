@@ -1,0 +1,7 @@
+namespace WeldaLio.Bo.Core.Request
+{
+    public class ActivationRequest : RequestBase
+    {
+        public PlatformBindings CurrentBindings { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace WeldaLio.Constants
+{
+    public enum ClientSubscribeResult
+    {
+        Success,
+        Failed
+    }
+}

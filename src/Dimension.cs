@@ -1,0 +1,9 @@
+namespace WeldaLio.Constants
+{
+    public enum Dimension
+    {
+        Days,
+        Hours,
+        Minutes
+    }
+}

@@ -1,0 +1,9 @@
+namespace WeldaLio.Bo
+{
+    public enum PlatformType
+    {
+        WindowsDesktop,
+        WindowsUser,
+        WindowsU3
+    }
+}

@@ -1,0 +1,9 @@
+namespace WeldaLio.Bo.PluginsXml
+{
+    public enum PopupCloseBehavior
+    {
+        CloseWindow,
+        CloseSoftware,
+        KeepWindowOpen
+    }
+}

@@ -1,0 +1,8 @@
+namespace WeldaLio.Bo.PluginsXml
+{
+    public class RemoteServices
+    {
+        public LicenseServer[] LicenseServers { get; set; }
+        public LicenseService[] LicenseServices { get; set; }
+    }
+}

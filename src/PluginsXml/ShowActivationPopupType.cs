@@ -1,0 +1,8 @@
+namespace WeldaLio.Bo.PluginsXml
+{
+    public enum ShowActivationPopupType
+    {
+        Show,
+        DoNotShow
+    }
+}

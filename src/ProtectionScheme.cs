@@ -1,0 +1,9 @@
+namespace WeldaLio.Bo
+{
+    public enum ProtectionScheme
+    {
+        Offline,
+        SemiOnline,
+        ControlUpdate
+    }
+}

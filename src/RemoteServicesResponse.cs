@@ -1,0 +1,7 @@
+namespace WeldaLio.Bo.Core.Response
+{
+    public class RemoteServicesResponse
+    {
+        public RemoteServices RemoteServices { get; set; }
+    }
+}

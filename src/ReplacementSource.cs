@@ -1,0 +1,11 @@
+namespace WeldaLio.Constants
+{
+    /// <summary>
+    /// The order follows PopupForm.htmlPictures.
+    /// </summary>
+    public enum ReplacementSource
+    {
+        WavyImage,
+        SpacerImage
+    }
+}

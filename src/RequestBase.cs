@@ -1,0 +1,7 @@
+namespace WeldaLio.Bo.Core.Request
+{
+    public class RequestBase
+    {
+        public RsaPublicKey ClientRsaPublicKey { get; set; }
+    }
+}

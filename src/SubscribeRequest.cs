@@ -1,0 +1,7 @@
+namespace WeldaLio.Bo.Core.Request
+{
+    public class SubscribeRequest : RequestBase
+    {
+        public string Email { get; set; }
+    }
+}

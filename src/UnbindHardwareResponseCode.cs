@@ -1,0 +1,8 @@
+namespace WeldaLio.Bo.Core.Response
+{
+    public enum UnbindHardwareResponseCode
+    {
+        Ok,
+        Failed
+    }
+}
