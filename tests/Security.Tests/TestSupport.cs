@@ -48,6 +48,7 @@ internal static class TestSupport
     public sealed class DialogCloser : IDisposable
     {
         public readonly List<string> Titles = new List<string>();
+        public event Action<string> Closed;
 
         public DialogCloser()
         {
@@ -60,6 +61,7 @@ internal static class TestSupport
             {
                 if (!(form is FormMessageBox)) continue;
                 Titles.Add(form.Text);
+                Closed?.Invoke(form.Text);
                 form.Close();
             }
         }
