@@ -100,7 +100,15 @@ internal sealed class LicenseRegistrationService
                 : renewal.Message);
             return renewal.ClientResponseCode;
         }
+        ApplyRenewal(options, registration, renewal);
+        return ClientRenewalResponseCode.Ok;
+    }
 
+    /// <summary>
+    /// Stores a renewal that the server granted, online or through a certificate file.
+    /// </summary>
+    public static void ApplyRenewal(ProjectOptionsManualProtection options, LocalRegistration registration, LocalRenewal renewal)
+    {
         // Only the license info and the renewal id list change. The other registration fields are
         // kept as they were.
         registration.LicenseInfo = renewal.LicenseInfo;
@@ -109,7 +117,6 @@ internal sealed class LicenseRegistrationService
         SymmetricKey symmetricKey = PluginsXmlMapper.ToCoreSymmetricKey(options.AesEncryptionKey);
         // The result of Save is ignored, so Ok is returned even if the write fails.
         registrationStore.Save(symmetricKey, registration);
-        return ClientRenewalResponseCode.Ok;
     }
 
     /// <summary>
