@@ -2,8 +2,6 @@ namespace WeldaLio.Constants
 {
     public enum Dimension
     {
-        Days,
-        Hours,
         Minutes
     }
 }

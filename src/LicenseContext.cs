@@ -53,7 +53,7 @@ internal sealed class LicenseContext
         }
     }
 
-    public PopupWindowSettings Settings { get; private set; }
+    public PopupWindowSettings Settings { get; }
 
     public ProxySettings ProxySettings { get; set; }
 
@@ -130,18 +130,12 @@ internal sealed class LicenseContext
         get { return IsRegistered ? _registration.LicenseCode : string.Empty; }
     }
 
+    /// <summary>
+    /// Minutes are the one dimension that the popup asks for.
+    /// </summary>
     public int GetTrialTimeLeft(Dimension dimension)
     {
-        TimeSpan timeLeft = TrialTimeLeft();
-        switch (dimension)
-        {
-            case Dimension.Days:
-                return (int)timeLeft.TotalDays;
-            case Dimension.Hours:
-                return (int)timeLeft.TotalHours;
-            default:
-                return (int)timeLeft.TotalMinutes;
-        }
+        return (int)TrialTimeLeft().TotalMinutes;
     }
 
     private TimeSpan TrialTimeLeft()
