@@ -28,13 +28,13 @@ namespace WeldaLio.Services
         {
             object response;
             ConnectionAndProtection connection = new ConnectionAndProtection(_options.PlatformType, _proxySettings);
-            if (!connection.SendRequestAndGetObjectResponse(RequestType.Registration, CreateRequest(_options, licenseCode), _options, out response)) return null;
+            PlatformBindings bindings = new PlatformBindingsProvider().GetPlatformBindings(_options.PlatformType);
+            if (!connection.SendRequestAndGetObjectResponse(RequestType.Registration, CreateRequest(bindings, licenseCode), _options, out response)) return null;
             return ToLocalRegistration((RegistrationResponse)response);
         }
 
-        public static RegistrationRequest CreateRequest(ProjectOptionsManualProtection options, string licenseCode)
+        public static RegistrationRequest CreateRequest(PlatformBindings bindings, string licenseCode)
         {
-            PlatformBindings bindings = new PlatformBindingsProvider().GetPlatformBindings(options.PlatformType);
             return new RegistrationRequest() { LicenseCode = licenseCode, CurrentBindings = bindings };
         }
 

@@ -197,7 +197,7 @@ internal sealed class LicenseContext
 
     public ClientRegistrationRequestResponseCode SaveRegistrationCertificate(string fileName, string licenseCode)
     {
-        RegistrationRequest request = ClientRegistrationWorker.CreateRequest(_options, WithoutSeparators(licenseCode));
+        RegistrationRequest request = ClientRegistrationWorker.CreateRequest(_bindings, WithoutSeparators(licenseCode));
         return SaveCertificate(fileName, RequestType.Registration, request)
             ? ClientRegistrationRequestResponseCode.Success
             : ClientRegistrationRequestResponseCode.CannotSaveFile;
