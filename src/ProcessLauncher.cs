@@ -40,9 +40,11 @@ internal sealed class ProcessLauncher
         {
             if (String.IsNullOrEmpty(url)) return false;
 
-            // The default value of the .htm open command is read. The fallback applies only when
+            // The default value of .htm names its file class (.htm itself when it names none), and
+            // the default value of that class's open command is read. The fallback applies only when
             // the key exists but the value does not.
-            string navigatorPath = (string)(Registry.GetValue(Registry.ClassesRoot + @"\.htm\shell\open\command", string.Empty, "iexplore.exe"));
+            string htmClass = (string)Registry.GetValue(Registry.ClassesRoot + @"\.htm", string.Empty, null) ?? ".htm";
+            string navigatorPath = (string)(Registry.GetValue(Registry.ClassesRoot + @"\" + htmClass + @"\shell\open\command", string.Empty, "iexplore.exe"));
             if (String.IsNullOrEmpty(navigatorPath)) return false;
 
             // Quotes are trimmed only at the ends, so a command such as "C:\x\b.exe" "%1" becomes

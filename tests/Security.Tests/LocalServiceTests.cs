@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using Microsoft.Win32;
 using WeldaLio.Bo;
 using WeldaLio.Bo.Core;
 using WeldaLio.Bo.Core.Local;
@@ -121,6 +122,35 @@ public sealed class LocalServiceTests
         Assert.True(ProcessLauncher.BrowserLauncher.OpenWithDefaultBrowser("http://127.0.0.1/a b\"c"));
         for (int i = 0; i < 100 && !File.Exists(log); i++) System.Threading.Thread.Sleep(50);
         Assert.Equal("http://127.0.0.1/a b%22c", File.ReadAllText(log).Trim());
+    }
+
+    [Fact]
+    public void BrowserIsTheOpenCommandOfTheFileClassThatHtmNames()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        var browser = Path.Combine(folder, "browser.exe");
+        var log = Path.Combine(folder, "browser.log");
+        var htmClass = "securitytests." + Guid.NewGuid();
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(browser, "#!/bin/sh\nprintf '%s\\n' \"$*\" > " + log + "\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + browser).WaitForExit();
+        using (var htmKey = Registry.ClassesRoot.CreateSubKey(".htm"))
+        {
+            htmKey.SetValue(string.Empty, htmClass);
+            try
+            {
+                using (var command = Registry.ClassesRoot.CreateSubKey(htmClass + @"\shell\open\command"))
+                    command.SetValue(string.Empty, "\"" + browser + "\" \"%1\"");
+                Assert.True(ProcessLauncher.BrowserLauncher.OpenWithDefaultBrowser("http://127.0.0.1/"));
+                for (int i = 0; i < 100 && !File.Exists(log); i++) System.Threading.Thread.Sleep(50);
+                Assert.Equal("http://127.0.0.1/", File.ReadAllText(log).Trim());
+            }
+            finally
+            {
+                htmKey.DeleteValue(string.Empty);
+                Registry.ClassesRoot.DeleteSubKeyTree(htmClass, false);
+            }
+        }
     }
 
     [Fact]
