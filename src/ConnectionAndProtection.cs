@@ -59,7 +59,7 @@ internal sealed class ConnectionAndProtection
     {
         SymmetricKey requestKey = new SymmetricKeyGenerator().Generate();
         byte[] content = ContentService.SerializeRequest(requestType, request, requestKey);
-        return EncHlpAc.BuildRequestPostData(requestType, CryptoService.Encrypt(requestKey, serverPublicKey), content, version);
+        return PostDataEnvelope.BuildRequestPostData(requestType, CryptoService.Encrypt(requestKey, serverPublicKey), content, version);
     }
 
     /// <summary>
@@ -69,7 +69,7 @@ internal sealed class ConnectionAndProtection
     {
         response = null;
         byte[] key, content;
-        return EncHlpAc.ExtractDataFromRequestPostData(requestType, responseData, out key, out content) &&
+        return PostDataEnvelope.ExtractDataFromRequestPostData(requestType, responseData, out key, out content) &&
                ContentService.DeserializeContent(requestType, content, symmetricKey, out response);
     }
 
@@ -93,7 +93,7 @@ internal sealed class ConnectionAndProtection
     {
         responseData = null;
         HttpSender httpSender = new HttpSender(_proxySettings);
-        httpSender.WriteOrReplaceValue(url);
+        httpSender.SetUrl(url);
         List<KeyValuePair<string, string>> postValues = new List<KeyValuePair<string, string>>();
         postValues.Add(new KeyValuePair<string, string>(requestType.ToString(), Convert.ToBase64String(postData)));
         Encoding encoding;

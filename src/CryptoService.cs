@@ -24,7 +24,7 @@ namespace WeldaLio.Services.Encryption
         /// <summary>
         /// The symmetric key that Encrypt sent to this RSA key. False when it was sent to another.
         /// </summary>
-        public static bool FirstDescryptThenDeserialize(byte[] data, RsaKey rsaKey, out object symmetricKey)
+        public static bool FirstDecryptThenDeserialize(byte[] data, RsaKey rsaKey, out object symmetricKey)
         {
             symmetricKey = null;
             try

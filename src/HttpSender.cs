@@ -21,7 +21,7 @@ internal sealed class HttpSender
         _proxySettings = proxySettings;
     }
 
-    public void WriteOrReplaceValue(string url)
+    public void SetUrl(string url)
     {
         _url = url;
     }

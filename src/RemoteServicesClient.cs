@@ -48,7 +48,7 @@ internal sealed class RemoteServicesClient
         
         byte[] respondedData = CryptoService.Encrypt(clientGeneratedKey, publicKey);
 
-        byte[] outgoingPostData = EncHlpAc.BuildRequestPostData(RequestType.GetRemoteServices, respondedData, serialized, clientGuid);
+        byte[] outgoingPostData = PostDataEnvelope.BuildRequestPostData(RequestType.GetRemoteServices, respondedData, serialized, clientGuid);
 
         byte[] incomingPostData = null;
         // Servers are tried in order and the first successful response wins. Later servers are not
@@ -62,13 +62,13 @@ internal sealed class RemoteServicesClient
         if (incomingPostData == null) return false;
 
         byte[] encryptedData, serializedResponse;
-        if (!EncHlpAc.ExtractDataFromRequestPostData(RequestType.GetRemoteServices, incomingPostData,
+        if (!PostDataEnvelope.ExtractDataFromRequestPostData(RequestType.GetRemoteServices, incomingPostData,
                                               out encryptedData, out serializedResponse)) return false;
 
         object mKey;
         // The response carries a new symmetric key encrypted for the temporary RSA key. That key
         // must be decrypted before the response body can be read.
-        if (!CryptoService.FirstDescryptThenDeserialize(encryptedData, rsaKey, out mKey)) return false;
+        if (!CryptoService.FirstDecryptThenDeserialize(encryptedData, rsaKey, out mKey)) return false;
         SymmetricKey newRemoteKey = (SymmetricKey)mKey;
 
         object mResponse;
@@ -86,7 +86,7 @@ internal sealed class RemoteServicesClient
     {
         responseData = null;
         HttpSender httpSender = new HttpSender(_proxySettings);
-        httpSender.WriteOrReplaceValue(url);
+        httpSender.SetUrl(url);
         List<KeyValuePair<string, string>> postValues = new List<KeyValuePair<string, string>>();
         // The post field is named after the request type and holds the binary payload as Base64.
         postValues.Add(new KeyValuePair<string, string>(RequestType.GetRemoteServices.ToString(), Convert.ToBase64String(postData)));

@@ -113,7 +113,7 @@ public sealed class LicenseContextTests : IDisposable
         {
             archive.Entries.Single().Open().CopyTo(buffer);
             byte[] key, content;
-            Assert.True(EncHlpAc.ExtractDataFromRequestPostData(requestType, buffer.ToArray(), out key, out content));
+            Assert.True(PostDataEnvelope.ExtractDataFromRequestPostData(requestType, buffer.ToArray(), out key, out content));
         }
     }
 

@@ -187,16 +187,16 @@ public sealed class LocalServiceTests
     [Fact]
     public void EnvelopeRefusesAnotherTypeACutArrayAndABadChecksum()
     {
-        var data = EncHlpAc.BuildRequestPostData(RequestType.Activation, new byte[] { 1, 2 }, new byte[] { 3 }, Guid.NewGuid());
+        var data = PostDataEnvelope.BuildRequestPostData(RequestType.Activation, new byte[] { 1, 2 }, new byte[] { 3 }, Guid.NewGuid());
         byte[] key, content;
 
-        Assert.True(EncHlpAc.ExtractDataFromRequestPostData(RequestType.Activation, data, out key, out content));
+        Assert.True(PostDataEnvelope.ExtractDataFromRequestPostData(RequestType.Activation, data, out key, out content));
         Assert.Equal(new byte[] { 1, 2 }, key);
         Assert.Equal(new byte[] { 3 }, content);
-        Assert.False(EncHlpAc.ExtractDataFromRequestPostData(RequestType.Renewal, data, out key, out content));
-        Assert.False(EncHlpAc.ExtractDataFromRequestPostData(RequestType.Activation, data.Take(data.Length - 1).ToArray(), out key, out content));
+        Assert.False(PostDataEnvelope.ExtractDataFromRequestPostData(RequestType.Renewal, data, out key, out content));
+        Assert.False(PostDataEnvelope.ExtractDataFromRequestPostData(RequestType.Activation, data.Take(data.Length - 1).ToArray(), out key, out content));
         data[data.Length - 1] ^= 0xFF;
-        Assert.False(EncHlpAc.ExtractDataFromRequestPostData(RequestType.Activation, data, out key, out content));
+        Assert.False(PostDataEnvelope.ExtractDataFromRequestPostData(RequestType.Activation, data, out key, out content));
     }
 
     [Fact]

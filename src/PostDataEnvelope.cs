@@ -10,7 +10,7 @@ namespace WeldaLio.Services.Encryption
     /// content. The header names the request type, both lengths and the client, and carries the
     /// CRC-8 of key and content.
     /// </summary>
-    internal static class EncHlpAc
+    internal static class PostDataEnvelope
     {
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         private struct Header
