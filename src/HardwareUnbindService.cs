@@ -38,15 +38,15 @@ internal sealed class HardwareUnbindService
                                                 };
 
 
-        RsaPublicKey rsaPubicKey;
-        RsaService.ImportKey(_options.RsaPublicKeyBlob, out rsaPubicKey);
+        RsaPublicKey rsaPublicKey;
+        RsaService.ImportKey(_options.RsaPublicKeyBlob, out rsaPublicKey);
 
         SymmetricKey symmetricKey = PluginsXmlMapper.ToCoreSymmetricKey(_options.AesEncryptionKey);
 
         ConnectionAndProtection connection = new ConnectionAndProtection(_options.PlatformType, _proxySettings);
         object responseObj;
         if (!connection.SendRequestAndGetObjectResponse(RequestType.UnbindManyHardware, request, symmetricKey,
-            rsaPubicKey, _options.Version, out responseObj)) return null;
+            rsaPublicKey, _options.Version, out responseObj)) return null;
 
         UnbindManyHardwareResponse response = (UnbindManyHardwareResponse) responseObj;
         return ConvertUnbindResponseToLocalModel(response);
@@ -80,15 +80,15 @@ internal sealed class HardwareUnbindService
     /// </summary>
     private static LocalUnbindManyHardware ConvertUnbindResponseToLocalModel(UnbindManyHardwareResponse response)
     {
-        LocalUnbindManyHardware zresult = new LocalUnbindManyHardware();
+        LocalUnbindManyHardware result = new LocalUnbindManyHardware();
 
-        List<LocalUnbindHardwareResult> rresults = new List<LocalUnbindHardwareResult>();
-        foreach (UnbindHardwareResult xresult in response.UnbindResults)
+        List<LocalUnbindHardwareResult> results = new List<LocalUnbindHardwareResult>();
+        foreach (UnbindHardwareResult unbindResult in response.UnbindResults)
         {
-            LocalUnbindHardwareResponseCode responseCode = UnbindResponseCodeConvert.ToLocal(xresult.ResponseCode);
-            rresults.Add(new LocalUnbindHardwareResult(xresult.Message, responseCode));
+            LocalUnbindHardwareResponseCode responseCode = UnbindResponseCodeConvert.ToLocal(unbindResult.ResponseCode);
+            results.Add(new LocalUnbindHardwareResult(unbindResult.Message, responseCode));
         }
-        zresult.UnbindResults = rresults.ToArray();
-        return zresult;
+        result.UnbindResults = results.ToArray();
+        return result;
     }
 }

@@ -19,7 +19,7 @@ internal sealed class PlatformBindingsProvider
         switch (platformType)
         {
             case PlatformType.WindowsDesktop:
-                return GetWindowsDesktop();
+                return GetWindowsDesktopBindings();
             case PlatformType.WindowsUser:
                 return GetWindowsUserBindings();
             case PlatformType.WindowsU3:
@@ -29,7 +29,7 @@ internal sealed class PlatformBindingsProvider
         }
     }
 
-    private PlatformBindings GetWindowsDesktop()
+    private PlatformBindings GetWindowsDesktopBindings()
     {
         PlatformBindings result = new PlatformBindings();
         result.PlatformType = PlatformType.WindowsDesktop;
@@ -169,8 +169,8 @@ internal sealed class PlatformBindingsProvider
     {
         PlatformBindings result = new PlatformBindings() { PlatformType = PlatformType.WindowsU3 };
 
-        HardwareDataU3 harrHardwareDataU3 = new HardwareDataU3();
-        harrHardwareDataU3.FetchInformation();
+        HardwareDataU3 hardwareDataU3 = new HardwareDataU3();
+        hardwareDataU3.FetchInformation();
 
         List<BindingCode> bindings = new List<BindingCode>();
         List<DisplayCode> displayCodes = new List<DisplayCode>();
@@ -179,29 +179,29 @@ internal sealed class PlatformBindingsProvider
         bindings.Add(new BindingCode()
         {
             Key = "v",
-            Sha2Code = harrHardwareDataU3.GetU3VolumeIdToHash()
+            Sha2Code = hardwareDataU3.GetU3VolumeIdToHash()
         });
         bindings.Add(new BindingCode()
         {
             Key = "p",
-            Sha2Code = harrHardwareDataU3.GetU3PhysicalDriveIdToHash()
+            Sha2Code = hardwareDataU3.GetU3PhysicalDriveIdToHash()
         });
         bindings.Add(new BindingCode()
         {
             Key = "e",
-            Sha2Code = harrHardwareDataU3.GetU3ExtraInfoToHash()
+            Sha2Code = hardwareDataU3.GetU3ExtraInfoToHash()
         });
         bindings.Add(new BindingCode()
         {
             Key = "h",
-            Sha2Code = harrHardwareDataU3.GetU3HostIdToHash()
+            Sha2Code = hardwareDataU3.GetU3HostIdToHash()
         });
         result.BindingCodes = bindings.ToArray();
 
         displayCodes.Add(new DisplayCode()
         {
             Key = "h",
-            Code = harrHardwareDataU3.GetU3HostIdToString()
+            Code = hardwareDataU3.GetU3HostIdToString()
         });
         result.DisplayCodes = displayCodes.ToArray();
         return result;

@@ -39,12 +39,12 @@ internal sealed class PluginsXmlMapper
     public static LicenseServer[] ToCoreLicenseServers(PluginSettings.LicenseServer[] toConvert)
     {
         List<LicenseServer> extList = new List<LicenseServer>();
-        foreach (PluginSettings.LicenseServer licenseService in toConvert)
+        foreach (PluginSettings.LicenseServer licenseServer in toConvert)
         {
             extList.Add(new LicenseServer()
             {
-                Host = licenseService.Host,
-                Version = licenseService.Version
+                Host = licenseServer.Host,
+                Version = licenseServer.Version
             });
         }
         return extList.ToArray();

@@ -46,9 +46,9 @@ internal sealed class RemoteServicesClient
 
         byte[] serialized = ContentService.SerializeRequest(RequestType.GetRemoteServices, requestBase, clientGeneratedKey);
         
-        byte[] respondedData = CryptoService.Encrypt(clientGeneratedKey, publicKey);
+        byte[] encryptedKey = CryptoService.Encrypt(clientGeneratedKey, publicKey);
 
-        byte[] outgoingPostData = PostDataEnvelope.BuildRequestPostData(RequestType.GetRemoteServices, respondedData, serialized, clientGuid);
+        byte[] outgoingPostData = PostDataEnvelope.BuildRequestPostData(RequestType.GetRemoteServices, encryptedKey, serialized, clientGuid);
 
         byte[] incomingPostData = null;
         // Servers are tried in order and the first successful response wins. Later servers are not
@@ -65,15 +65,15 @@ internal sealed class RemoteServicesClient
         if (!PostDataEnvelope.ExtractDataFromRequestPostData(RequestType.GetRemoteServices, incomingPostData,
                                               out encryptedData, out serializedResponse)) return false;
 
-        object mKey;
+        object keyObject;
         // The response carries a new symmetric key encrypted for the temporary RSA key. That key
         // must be decrypted before the response body can be read.
-        if (!CryptoService.FirstDecryptThenDeserialize(encryptedData, rsaKey, out mKey)) return false;
-        SymmetricKey newRemoteKey = (SymmetricKey)mKey;
+        if (!CryptoService.FirstDecryptThenDeserialize(encryptedData, rsaKey, out keyObject)) return false;
+        SymmetricKey newRemoteKey = (SymmetricKey)keyObject;
 
-        object mResponse;
-        if (!ContentService.DeserializeContent(RequestType.GetRemoteServices, serializedResponse, newRemoteKey, out mResponse)) return false;
-        RemoteServicesResponse remoteServicesResponse = (RemoteServicesResponse)mResponse;
+        object responseObject;
+        if (!ContentService.DeserializeContent(RequestType.GetRemoteServices, serializedResponse, newRemoteKey, out responseObject)) return false;
+        RemoteServicesResponse remoteServicesResponse = (RemoteServicesResponse)responseObject;
 
         RemoteServicesService remoteServicesService = new RemoteServicesService(_platformType, clientGuid);
         // The received list is stored encrypted with the project AES key, not with the session

@@ -40,9 +40,9 @@ internal sealed class StructMarshaler
         // false means no old contents are freed at the buffer, which is right for freshly
         // allocated memory.
         Marshal.StructureToPtr(toConvert, buffer, false);
-        byte[] rawdatas = new byte[rawsize];
-        Marshal.Copy(buffer, rawdatas, 0, rawsize);
+        byte[] rawData = new byte[rawsize];
+        Marshal.Copy(buffer, rawData, 0, rawsize);
         Marshal.FreeHGlobal(buffer);
-        return rawdatas;
+        return rawData;
     }
 }
