@@ -77,7 +77,7 @@ internal sealed class LicenseContext
         get { return _options.PurchaseRenewalLink; }
     }
 
-    public string wavyImage
+    public string WavyImage
     {
         get { return _options.WavyImage; }
     }

@@ -12,7 +12,7 @@ internal sealed partial class PopupForm : Form
 {
     private readonly PopupPresenter presenter;
     private readonly LicenseContext viewmodel;
-    private readonly ErrorDialog formsUtils;
+    private readonly ErrorDialog errorDialog;
     private DateTime startTime;
     private PopupType currentPopupType;
     private IContainer components;
@@ -29,7 +29,7 @@ internal sealed partial class PopupForm : Form
         // counts as false.
         var doNotShow = viewmodel.Settings.ShowActivationType.HasValue &&
                         viewmodel.Settings.ShowActivationType.Value == ShowActivationPopupType.DoNotShow;
-        formsUtils = new ErrorDialog(viewmodel.SoftwareName, viewmodel.Settings.HowToClose, doNotShow);
+        errorDialog = new ErrorDialog(viewmodel.SoftwareName, viewmodel.Settings.HowToClose, doNotShow);
 
         InitializeComponent();
 
@@ -91,7 +91,7 @@ internal sealed partial class PopupForm : Form
         }
     }
 
-    private bool RegisterTypeFromSettings(CertificateKind kind, out string fileName)
+    private bool BrowseFileToSave(CertificateKind kind, out string fileName)
     {
         // Characters outside letters, digits and underscore are removed from the software name.
         // The result is passed to string.Format as argument {0}, so it only appears if the chosen
@@ -276,17 +276,17 @@ internal sealed partial class PopupForm : Form
                 }
             case EventId.ID_SAVE_ACTIVATION_CERTIFICATE:
                 {
-                    string shortFileName;
-                    if (!RegisterTypeFromSettings(CertificateKind.Activation, out shortFileName))
+                    string fileName;
+                    if (!BrowseFileToSave(CertificateKind.Activation, out fileName))
                     {
                         return true;
                     }
-                    // A failed save reports through formsUtils and returns false. That makes the
+                    // A failed save reports through errorDialog and returns false. That makes the
                     // Navigating handler also show the event name in a message box.
-                    var clientActivationResponseCode = viewmodel.SaveActivationCertificate(shortFileName);
+                    var clientActivationResponseCode = viewmodel.SaveActivationCertificate(fileName);
                     if (clientActivationResponseCode != ClientActivationRequestResponseCode.Success)
                     {
-                        formsUtils.ShowErrorReportAndQuit(clientActivationResponseCode.ToString());
+                        errorDialog.ShowErrorReportAndQuit(clientActivationResponseCode.ToString());
                         return false;
                     }
 
@@ -294,8 +294,8 @@ internal sealed partial class PopupForm : Form
                 }
             case EventId.ID_SAVE_REGISTRATION_CERTIFICATE:
                 {
-                    string shortFileName;
-                    if (!RegisterTypeFromSettings(CertificateKind.Registration, out shortFileName))
+                    string fileName;
+                    if (!BrowseFileToSave(CertificateKind.Registration, out fileName))
                     {
                         return true;
                     }
@@ -306,10 +306,10 @@ internal sealed partial class PopupForm : Form
                     {
                         licenseKeyValue = licenseKeyField.GetAttribute("value").Trim();
                     }
-                    var registerResult = viewmodel.SaveRegistrationCertificate(shortFileName, licenseKeyValue);
+                    var registerResult = viewmodel.SaveRegistrationCertificate(fileName, licenseKeyValue);
                     if (registerResult != ClientRegistrationRequestResponseCode.Success)
                     {
-                        formsUtils.ShowErrorReportAndQuit(registerResult.ToString());
+                        errorDialog.ShowErrorReportAndQuit(registerResult.ToString());
                         return false;
                     }
 
@@ -317,30 +317,30 @@ internal sealed partial class PopupForm : Form
                 }
             case EventId.ID_SAVE_RENEWAL_CERTIFICATE:
                 {
-                    string shortFileName;
-                    if (!RegisterTypeFromSettings(CertificateKind.Renewal, out shortFileName))
+                    string fileName;
+                    if (!BrowseFileToSave(CertificateKind.Renewal, out fileName))
                     {
                         return true;
                     }
                     // NOTE: can be null
-                    var activationCodeTextField = browser.Document.GetElementById("3");
+                    var licenseKeyField = browser.Document.GetElementById("3");
                     var licenseKey = string.Empty;
-                    if (activationCodeTextField != null)
+                    if (licenseKeyField != null)
                     {
-                        licenseKey = activationCodeTextField.GetAttribute("value").Trim();
+                        licenseKey = licenseKeyField.GetAttribute("value").Trim();
                     }
                     // Renewal reads two fields: "3" holds the current key and "regLicenseKey"
                     // holds the new key. They are passed to the view model as new key first.
-                    var licenseKeyField2 = browser.Document.GetElementById("regLicenseKey");
+                    var newLicenseKeyField = browser.Document.GetElementById("regLicenseKey");
                     var newLicenseKey = string.Empty;
-                    if (licenseKeyField2 != null)
+                    if (newLicenseKeyField != null)
                     {
-                        newLicenseKey = licenseKeyField2.GetAttribute("value").Trim();
+                        newLicenseKey = newLicenseKeyField.GetAttribute("value").Trim();
                     }
-                    var result = viewmodel.SaveRenewalCertificate(shortFileName, newLicenseKey, licenseKey);
+                    var result = viewmodel.SaveRenewalCertificate(fileName, newLicenseKey, licenseKey);
                     if (result != ClientRenewalRequestResponseCode.Success)
                     {
-                        formsUtils.ShowErrorReportAndQuit(result.ToString());
+                        errorDialog.ShowErrorReportAndQuit(result.ToString());
                         return false;
                     }
 
@@ -348,13 +348,13 @@ internal sealed partial class PopupForm : Form
                 }
             case EventId.ID_REGISTER_SOFTWARE:
                 {
-                    var licenseKeyField3 = browser.Document.GetElementById("3");
-                    var licenseKey3 = string.Empty;
-                    if (licenseKeyField3 != null)
+                    var licenseKeyField = browser.Document.GetElementById("3");
+                    var licenseKey = string.Empty;
+                    if (licenseKeyField != null)
                     {
-                        licenseKey3 = licenseKeyField3.GetAttribute("value").Trim();
+                        licenseKey = licenseKeyField.GetAttribute("value").Trim();
                     }
-                    var registerResult = viewmodel.DoRegistration(licenseKey3);
+                    var registerResult = viewmodel.DoRegistration(licenseKey);
                     switch (registerResult)
                     {
                         case ClientRegistrationResponseCode.Success:
@@ -379,13 +379,13 @@ internal sealed partial class PopupForm : Form
                     {
                         licenseKey = licenseKeyField.GetAttribute("value").Trim();
                     }
-                    var licenseKey2Field = browser.Document.GetElementById("regLicenseKey");
-                    var licenseKey2 = string.Empty;
-                    if (licenseKey2Field != null)
+                    var newLicenseKeyField = browser.Document.GetElementById("regLicenseKey");
+                    var newLicenseKey = string.Empty;
+                    if (newLicenseKeyField != null)
                     {
-                        licenseKey2 = licenseKey2Field.GetAttribute("value").Trim();
+                        newLicenseKey = newLicenseKeyField.GetAttribute("value").Trim();
                     }
-                    var result = viewmodel.DoRenewal(licenseKey2, licenseKey);
+                    var result = viewmodel.DoRenewal(newLicenseKey, licenseKey);
                     switch (result)
                     {
                         case ClientRenewalResponseCode.Success:
@@ -407,9 +407,9 @@ internal sealed partial class PopupForm : Form
                     string filename;
                     if (BrowseFileToLoad(out filename))
                     {
-                        var activationCodeTextField = browser.Document.GetElementById("txtFileName");
-                        if (activationCodeTextField != null)
-                            activationCodeTextField.SetAttribute("value", filename);
+                        var fileNameField = browser.Document.GetElementById("txtFileName");
+                        if (fileNameField != null)
+                            fileNameField.SetAttribute("value", filename);
                     }
                     return true;
                 }
@@ -418,9 +418,9 @@ internal sealed partial class PopupForm : Form
                     string filename;
                     if (BrowseFileToLoad(out filename))
                     {
-                        var rFileName = browser.Document.GetElementById("txtFileName_r");
-                        if (rFileName != null)
-                            rFileName.SetAttribute("value", filename);
+                        var fileNameField = browser.Document.GetElementById("txtFileName_r");
+                        if (fileNameField != null)
+                            fileNameField.SetAttribute("value", filename);
                     }
                     return true;
                 }
@@ -429,9 +429,9 @@ internal sealed partial class PopupForm : Form
                     string filename;
                     if (BrowseFileToLoad(out filename))
                     {
-                        var rFileName = browser.Document.GetElementById("txtFileName_rn");
-                        if (rFileName != null)
-                            rFileName.SetAttribute("value", filename);
+                        var fileNameField = browser.Document.GetElementById("txtFileName_rn");
+                        if (fileNameField != null)
+                            fileNameField.SetAttribute("value", filename);
                     }
                     return true;
                 }
@@ -476,9 +476,9 @@ internal sealed partial class PopupForm : Form
                     var result = viewmodel.DoRenewalByCertificateFile(filename);
                     if (ClientRenewalRequestResponseCode.Success == result)
                     {
-                        // This success path goes through the same formsUtils call as the error
+                        // This success path goes through the same errorDialog call as the error
                         // paths before closing.
-                        formsUtils.ShowErrorReportAndQuit("Your license is successfully renewed!");
+                        errorDialog.ShowErrorReportAndQuit("Your license is successfully renewed!");
                         Close();
                     }
                     return true;
@@ -494,7 +494,7 @@ internal sealed partial class PopupForm : Form
                     var result = viewmodel.SubscribeToNews(email);
                     if (ClientSubscribeResult.Success == result)
                     {
-                        formsUtils.ShowErrorReportAndQuit("You are now subscribed to our newsletter.");
+                        errorDialog.ShowErrorReportAndQuit("You are now subscribed to our newsletter.");
                     }
                     return true;
                 }
@@ -519,15 +519,15 @@ internal sealed partial class PopupForm : Form
     private string ClipboardDataAsLicenseCode()
     {
         // NOTE: limit clipboard reading to 40 chars
-        var cd = Clipboard.GetText();
+        var clipboardText = Clipboard.GetText();
         // For example, a 55-character clipboard text keeps only its first 40 characters.
         // Clipboard.GetText returns an empty string when there is no text, so no length check can
         // fail.
-        if (cd.Length > 40)
+        if (clipboardText.Length > 40)
         {
-            cd = cd.Substring(0, 40);
+            clipboardText = clipboardText.Substring(0, 40);
         }
-        return cd;
+        return clipboardText;
     }
 
     private void PasteCodeToForm(WebBrowser browser, string clipText)
@@ -670,9 +670,9 @@ internal sealed partial class PopupForm : Form
         ReplacementRule pictureTag;
         if (TryParsePictureScriptFromHtml(originalText, out pictureTag))
         {
-            var str2 = generatePictureTag(pictureTag.GetSource());
+            var pictureHtml = GeneratePictureTag(pictureTag.GetSource());
             // Every occurrence of the matched call text is replaced, not just the first one.
-            updatedText = originalText.Replace(pictureTag.GetMatchedText(), str2);
+            updatedText = originalText.Replace(pictureTag.GetMatchedText(), pictureHtml);
             return true;
         }
         return false;
@@ -682,10 +682,10 @@ internal sealed partial class PopupForm : Form
     /// Sources other than these two become an empty string, which removes the matched text from the
     /// HTML.
     /// </summary>
-    private string generatePictureTag(ReplacementSource source)
+    private string GeneratePictureTag(ReplacementSource source)
     {
         if (source == ReplacementSource.WavyImage)
-            return viewmodel.wavyImage;
+            return viewmodel.WavyImage;
         if (source == ReplacementSource.SpacerImage)
         {
             return viewmodel.SoftwareName;
