@@ -44,7 +44,7 @@ internal sealed class ProcessLauncher
             // the default value of that class's open command is read. The fallback applies only when
             // the key exists but the value does not.
             string htmClass = (string)Registry.GetValue(Registry.ClassesRoot + @"\.htm", string.Empty, null) ?? ".htm";
-            string navigatorPath = (string)(Registry.GetValue(Registry.ClassesRoot + @"\" + htmClass + @"\shell\open\command", string.Empty, "iexplore.exe"));
+            string navigatorPath = (string)Registry.GetValue(Registry.ClassesRoot + @"\" + htmClass + @"\shell\open\command", string.Empty, "iexplore.exe");
             if (String.IsNullOrEmpty(navigatorPath)) return false;
 
             // Quotes are trimmed only at the ends, so a command such as "C:\x\b.exe" "%1" becomes
